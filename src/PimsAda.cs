@@ -536,16 +536,15 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         }
 
         /// <summary>
-        /// AddSelectedKpiList runs once per list item and adds the chart's selected list each time;
-        /// the duplicate check in AddSelectedKpi keeps repeats out.
+        /// Adds the KPIs selected in the KPI list, then those picked on the polar chart, once.
         /// </summary>
         internal void AddSelectedKpi()
         {
             foreach (var kpi in KpiListViewControl.SelectedKpiCollection)
             {
                 this.AddSelectedKpi(kpi);
-                AddSelectedKpiList();
             }
+            AddSelectedKpiList();
             this.ProductTargetControl.Refresh();
 
             this.ClearSelectedKpi();
@@ -629,6 +628,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 ProductionTarget localKpi = new ProductionTarget(kpi);
                 localKpi.CaseId = pimsCase.CaseId.ToString();
+                localKpi.PeriodTag = kpi.PeriodTag;
                 AddSelectedKpi(localKpi);
             }
         }

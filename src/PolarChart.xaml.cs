@@ -127,6 +127,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             }
             this.SetPolarChartPimsDataType();
             App.PimsADA.ClearSelectedKpi();
+            this.SelectKpi(lvi, colLst);
         }
 
         public static string[] GetViewTypes(string cbSelection)

@@ -47,6 +47,10 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
         public void Load(Belnelia.Pims.Integration.IAtTarget[] targets)
         {
+            foreach (Belnelia.Pims.Integration.IAtTarget target in targets)
+            {
+                Add(new ProductionTarget(target));
+            }
         }
 
         /// <summary>
@@ -186,8 +190,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         }
 
         /// <summary>
-        /// Only the first target with matching tag and case is checked; in multi-period models a
-        /// later one with the same period is not found.
+        /// Every target with matching tag and case is checked; in multi-period models the period
+        /// must match too.
         /// </summary>
         public bool Contains(ProductionTarget target)
         {
@@ -195,11 +199,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 if (tgt.Tag == target.Tag && tgt.CaseId == target.CaseId)
                 {
-                    if (PimsSolution.Current.IsMultiPeriodModel)
-                    {
-                        return tgt.PeriodTag == target.PeriodTag;
-                    }
-                    else
+                    if (!PimsSolution.Current.IsMultiPeriodModel || tgt.PeriodTag == target.PeriodTag)
                     {
                         return true;
                     }

@@ -198,7 +198,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
       if (this.PeriodTag.IsEnabled == false)
       {
         this.PeriodText.IsEnabled = false;
-        PeriodTag.ItemsSource = target.PeriodTag;
+        PeriodTag.ItemsSource = new string[] { target.PeriodTag };
+        PeriodTag.SelectedIndex = 0;
         return;
       }
 
