@@ -21,6 +21,11 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         /// </summary>
         private bool filling;
 
+        /// <summary>
+        /// The display tabs are first created when the window is loaded.
+        /// </summary>
+        private bool loaded;
+
         public MainWindow()
         {
             // The parts started here read App.TopWindow and App.PimsADA.
@@ -52,7 +57,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         /// </summary>
         internal void RecreateDisplayTabs()
         {
-            if (!IsLoaded || PimsSolution.Current == null)
+            if (!loaded || PimsSolution.Current == null)
             {
                 return;
             }
@@ -132,6 +137,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         #region Event Handler
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            loaded = true;
             RecreateDisplayTabs();
             // Both tab controls have their templates applied once the window is loaded.
             AtTabControl.RegisterEvents();
