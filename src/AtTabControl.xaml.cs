@@ -101,9 +101,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 ProductionTargetCollection tgtColl = App.PimsADA.ProductTargetControl.TargetCollection;
                 int ix = tgtColl.IndexOf(targ);
-                // If the target is missing, IndexOf returns -1 and the move still runs. Remove
-                // does nothing, and the target is inserted at index 0.
-                if (ix < tgtColl.Count - 1)
+                // A target no longer in the collection (IndexOf gives -1) is not moved.
+                if (ix >= 0 && ix < tgtColl.Count - 1)
                 {
                     tgtColl.Remove(targ);
                     tgtColl.Insert(ix + 1, targ);

@@ -139,7 +139,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         {
             loaded = true;
             RecreateDisplayTabs();
-            // Both tab controls have their templates applied once the window is loaded.
+            // A collapsed target pane is never measured, so its template is applied here before
+            // RegisterEvents looks up its buttons.
+            PublishTabCtrl.ApplyTemplate();
             AtTabControl.RegisterEvents();
             PimsAda.GetFrameworkElementByName<ToggleButton>(DisplayTabCtrl, "LeftArrowButton").IsChecked = NavTabCtrl.Visibility != Visibility.Visible;
             PimsAda.GetFrameworkElementByName<ToggleButton>(DisplayTabCtrl, "RightArrowButton").IsChecked = PublishTabCtrl.Visibility == Visibility.Visible;

@@ -259,7 +259,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             // A header that is clicked again toggles the sort direction, while a new header always
             // starts ascending. The last header and direction are static, so every TargetControl
             // instance shares them.
-            if (clickedHeader != null)
+            if (clickedHeader != null && clickedHeader.Column != null)
             {
                 // Figure out the sorting direction
                 if (clickedHeader != _lastCaseListViewHeaderClicked)
@@ -368,7 +368,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
             // This has the same logic as the case list header handler, but uses its own static
             // state and a CaseCommentSorter that sorts on "Case", "Period" and "Comment".
-            if (clickedHeader != null)
+            if (clickedHeader != null && clickedHeader.Column != null)
             {
                 // Figure out the sorting direction
                 if (clickedHeader != _lastCommentListViewHeaderClicked)

@@ -1,6 +1,7 @@
 // Stand-in for the maker's AspenPimsDataSource library. The planning model writes its results
 // database as an OLE DB database, which doesn't run here: this stand-in keeps the same tables
-// (schema in results.sql) in an SQLite file, opened through Mono's SQLite provider.
+// (schema in results.sql) in an SQLite file, opened through Mono's SQLite provider under Mono and
+// through System.Data.SQLite on the .NET Framework.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -27,7 +28,10 @@ namespace AspenPimsDataSource
             DbConnectionStringBuilder sqlite = new DbConnectionStringBuilder();
             sqlite["Data Source"] = given["Data Source"];
 
-            DbConnection connection = DbProviderFactories.GetFactory("Mono.Data.Sqlite").CreateConnection();
+            DbProviderFactory factory = Type.GetType("Mono.Runtime") != null
+                ? DbProviderFactories.GetFactory("Mono.Data.Sqlite")
+                : (DbProviderFactory)System.Data.SQLite.SQLiteFactory.Instance;
+            DbConnection connection = factory.CreateConnection();
             connection.ConnectionString = sqlite.ConnectionString;
             return connection;
         }
