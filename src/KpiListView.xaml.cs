@@ -172,47 +172,27 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         }
 
         /// <summary>
-        /// A target built as PimsAda.GetAttributeCaseKPI builds it.
+        /// The row's target, built by PimsAda.CreateKpi as the polar chart builds its own.
         /// </summary>
         private ProductionTarget CreateKpi(DataRowView row, string caseId)
         {
-            ProductionTarget kpi = new ProductionTarget();
-            kpi.Tag = row["Tag"].ToString();
-            kpi.Description = row["Description"].ToString();
-            kpi.Type = "Activity";
-            kpi.Value = Double.Parse(row["Activity"].ToString());
-            kpi.Margin = Double.Parse(row["MarginalValue"].ToString());
+            PimsDataType orgType;
             switch (attribute)
             {
                 case "FEEDSTOCK":
-                    kpi.OrgType = PimsDataType.Feedstock;
+                    orgType = PimsDataType.Feedstock;
                     break;
                 case "PRODUCT":
-                    kpi.OrgType = PimsDataType.Product;
+                    orgType = PimsDataType.Product;
                     break;
                 case "CAPACITY":
-                    kpi.OrgType = PimsDataType.ProcessCapacity;
+                    orgType = PimsDataType.ProcessCapacity;
                     break;
                 default:
-                    kpi.OrgType = PimsDataType.ProcessLimit;
+                    orgType = PimsDataType.ProcessLimit;
                     break;
             }
-            kpi.CaseId = caseId;
-            if (PimsSolution.Current.IsMultiPeriodModel)
-            {
-                foreach (DictionaryEntry period in spTag)
-                {
-                    kpi.PeriodId = period.Key.ToString();
-                    kpi.PeriodTag = ((Period)period.Value).Tag;
-                }
-            }
-            else
-            {
-                kpi.PeriodId = "0";
-                kpi.PeriodTag = ".";
-            }
-            kpi.Comment = kpi.DefaultComment;
-            return kpi;
+            return App.PimsADA.CreateKpi(row, orgType, caseId);
         }
 
         private void SetPrintInfo()

@@ -934,32 +934,40 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
             foreach (DataRowView drv in dv)
             {
-                ProductionTarget kpi = new ProductionTarget();
-                kpi.Tag = drv["Tag"].ToString();
-                kpi.Description = drv["Description"].ToString();
-                kpi.Type = "Activity";
-                // Activity and MarginalValue are parsed from text with the current culture, so a
-                // non-numeric cell throws.
-                kpi.Value = Double.Parse(drv["Activity"].ToString());
-                kpi.Margin = Double.Parse(drv["MarginalValue"].ToString());
-                kpi.OrgType = dataType;
-                kpi.CaseId = caseId;
-
-                if (PimsSolution.Current.IsMultiPeriodModel)
-                {
-                    kpi.PeriodId = CurrentPeriod.PeriodId.ToString();
-                    kpi.PeriodTag = CurrentPeriod.Tag;
-                }
-                else
-                {
-                    // Single-period targets use period id "0" and tag ".".
-                    kpi.PeriodId = "0";
-                    kpi.PeriodTag = ".";
-                }
-                kpi.Comment = kpi.DefaultComment;
-                PolarChartControl.SelectedKpiList.Add(kpi);
+                PolarChartControl.SelectedKpiList.Add(CreateKpi(drv, dataType, caseId));
             }
             return true;
+        }
+
+        /// <summary>
+        /// The target of one result row of a case, in the current period.
+        /// </summary>
+        internal ProductionTarget CreateKpi(DataRowView drv, PimsDataType dataType, string caseId)
+        {
+            ProductionTarget kpi = new ProductionTarget();
+            kpi.Tag = drv["Tag"].ToString();
+            kpi.Description = drv["Description"].ToString();
+            kpi.Type = "Activity";
+            // Activity and MarginalValue are parsed from text with the current culture, so a
+            // non-numeric cell throws.
+            kpi.Value = Double.Parse(drv["Activity"].ToString());
+            kpi.Margin = Double.Parse(drv["MarginalValue"].ToString());
+            kpi.OrgType = dataType;
+            kpi.CaseId = caseId;
+
+            if (PimsSolution.Current.IsMultiPeriodModel)
+            {
+                kpi.PeriodId = CurrentPeriod.PeriodId.ToString();
+                kpi.PeriodTag = CurrentPeriod.Tag;
+            }
+            else
+            {
+                // Single-period targets use period id "0" and tag ".".
+                kpi.PeriodId = "0";
+                kpi.PeriodTag = ".";
+            }
+            kpi.Comment = kpi.DefaultComment;
+            return kpi;
         }
 
         private bool LoadKPI(String kpiFile)
