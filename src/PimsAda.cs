@@ -288,15 +288,12 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                 bool? result = dlg.ShowDialog();
                 if (result == true)
                 {
-                    // Answering Yes saves the current targets and returns, so the chosen file is
-                    // not loaded; it has to be opened again.
                     if ((ProductTargetControl.TargetCollection.Count > 0) && ProductionTargetCollection.Modified)
                     {
                         MessageBoxResult xresult = System.Windows.MessageBox.Show(PimsADA.Properties.Resources.DoYouWantSaveTargets, PimsADA.Properties.Resources.Target, MessageBoxButton.YesNo);
                         if (xresult == MessageBoxResult.Yes)
                         {
                             this.SaveTargets();
-                            return;
                         }
                     }
 
