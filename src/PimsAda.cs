@@ -816,12 +816,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     {
                         if (row["DateTime"] != DBNull.Value)
                         {
-                            PimsSolution ps = new PimsSolution((int)row["SolutionID"]);
-                            ps.Description = ((DateTime)row["DateTime"]).ToString();
-                            ps.ModelType = PimsNode.ToNodeType((short)row["ModelTypeID"]);
-                            ps.CreateNodes();
-                            ps.CreateCaseList();
-                            ps.CreatePeriods();
+                            PimsSolution ps = PimsSolution.FromRow(row);
                             solutionList.Add(ps);
                             maxSolutionId = ps.SolutionId;
                         }

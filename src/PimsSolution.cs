@@ -58,6 +58,21 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             Cases = new List<PimsCase>();
         }
 
+        /// <summary>
+        /// The solution of one row of the solution table, with its nodes, cases and periods read.
+        /// Description is the local-format DateTime text.
+        /// </summary>
+        public static PimsSolution FromRow(DataRow row)
+        {
+            PimsSolution ps = new PimsSolution((int)row["SolutionID"]);
+            ps.Description = ((DateTime)row["DateTime"]).ToString();
+            ps.ModelType = PimsNode.ToNodeType((short)row["ModelTypeID"]);
+            ps.CreateNodes();
+            ps.CreateCaseList();
+            ps.CreatePeriods();
+            return ps;
+        }
+
         public static PimsSolution Current { get; set; }
         public static string MassQuantityUoM { get; set; }
         public static string VolumeQuantityUoM { get; set; }

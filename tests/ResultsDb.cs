@@ -39,20 +39,14 @@ namespace PimsADA.Tests
         }
 
         /// <summary>
-        /// The solution list as PimsAda.CreateSolutionList builds it.
+        /// The solution list as PimsAda.CreateSolutionList builds it, each row through PimsSolution.FromRow.
         /// </summary>
         public List<PimsSolution> LoadSolutions()
         {
             List<PimsSolution> solutions = new List<PimsSolution>();
             foreach (DataRow row in new PimsSolutionDataSrc(PimsSolution.ModelInfo).GetDataTable().Rows)
             {
-                PimsSolution ps = new PimsSolution((int)row["SolutionID"]);
-                ps.Description = ((DateTime)row["DateTime"]).ToString();
-                ps.ModelType = PimsNode.ToNodeType((short)row["ModelTypeID"]);
-                ps.CreateNodes();
-                ps.CreateCaseList();
-                ps.CreatePeriods();
-                solutions.Add(ps);
+                solutions.Add(PimsSolution.FromRow(row));
             }
             return solutions;
         }
