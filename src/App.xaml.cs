@@ -20,15 +20,15 @@ namespace Belnelia.SupplyChain.PIMS.Ada {
         /// Handle start up event.
         protected override void OnStartup(StartupEventArgs e)
         {
-            // Call base method.
-            base.OnStartup(e);
-
             /// Get current UI culture to localization
             cultureInfo = Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
             FrameworkElement.LanguageProperty.OverrideMetadata(
                   typeof(FrameworkElement),
                   new FrameworkPropertyMetadata(
                       XmlLanguage.GetLanguage(System.Globalization.CultureInfo.CurrentCulture.IetfLanguageTag)));
+
+            // Call base method last: it raises Startup, which creates the main window.
+            base.OnStartup(e);
         }
        
         internal static ResourceManager RcManager
@@ -135,8 +135,14 @@ namespace Belnelia.SupplyChain.PIMS.Ada {
                 mainWindow.Show();
                 PimsADA.ProductTargetControl.Refresh();
             }
-            catch
+            catch (System.Exception ex)
             {
+                System.Windows.MessageBox.Show("ERROR: " + ex.ToString());
+                // With no window shown, nothing would end the application.
+                if (mainWindow == null || !mainWindow.IsVisible)
+                {
+                    Shutdown();
+                }
             }
 		}
 

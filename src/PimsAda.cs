@@ -87,8 +87,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 this.KpiListViewControl.Print();
             }
-            catch
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show(ex.Message, PimsADA.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 
@@ -603,9 +604,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     ProductTargetControl.CaseCollection.Add(tCase);
                 }
             }
-            // When the case was not found, tCase is still null here and this line throws for
-            // single-period models.
-            if(!PimsSolution.Current.IsMultiPeriodModel)
+            // When the case was not found, tCase is still null and the period tag stays as it is.
+            if(tCase != null && !PimsSolution.Current.IsMultiPeriodModel)
             {
                 kpi.PeriodTag = tCase.PeriodTag;
             }

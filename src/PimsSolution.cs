@@ -250,10 +250,10 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                         string descr = row["Description"].ToString();
                         PimsPeriod period = new PimsPeriod(caseNum, periodId, tag, descr);
 
-                        // A DBNull date makes the cast throw; the exception is swallowed and
-                        // periods after that row are not loaded.
-                        period.StartDate = (DateTime)(row["StartDateTime"]);
-                        period.EndDate = (DateTime)(row["StopDateTime"]);
+                        // A DBNull date is left unset, so the period and those after it are
+                        // still loaded.
+                        if (!row.IsNull("StartDateTime")) period.StartDate = (DateTime)(row["StartDateTime"]);
+                        if (!row.IsNull("StopDateTime")) period.EndDate = (DateTime)(row["StopDateTime"]);
 
                         Periods.Add(period);
 
@@ -302,12 +302,14 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         }
 
         /// <summary>
-        /// Fills the static unit-of-measure properties from setting rows and returns false if
-        /// reading fails or basis, mass or volume unit is still null afterwards.
+        /// Fills the static unit-of-measure properties from this solution's setting rows and
+        /// returns false if reading fails or basis, mass or volume unit is still null afterwards.
         /// </summary>
         public bool GetUoMSettings()
         {
             bool bSettingsExist = true;
+            // Units of an earlier solution are not kept.
+            MassQuantityUoM = VolumeQuantityUoM = MassOrVolumeBasis = TimeUoM = MoneyUoM = null;
 
             UpdateDataModelInfo();
 

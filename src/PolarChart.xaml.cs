@@ -53,7 +53,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             }
             catch (Exception e)
             {
-                
+                System.Windows.MessageBox.Show(e.Message);
             }
         }
         public void CreatePolarChart(DataModelInfo dataModel)

@@ -160,10 +160,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             get { return comment; }
             set 
             {
-                // CompareTo is called on the incoming value, so assigning null throws a
-                // NullReferenceException. A null current comment compares as a difference, so the
-                // first non-null assignment always sets Modified.
-                if (value.CompareTo(comment) != 0)
+                // A null comment compares as a difference from any text, so the first non-null
+                // assignment always sets Modified.
+                if (string.Compare(value, comment) != 0)
                 {
                     comment = value;
                     ProductionTargetCollection.Modified = true;
@@ -211,9 +210,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             get { return comment; }
             set 
             {
-                // As in ProductionTarget.Comment, a null assignment throws, and a change raises
-                // the shared Modified flag.
-                if (value.CompareTo(comment) != 0)
+                // As in ProductionTarget.Comment, a change raises the shared Modified flag.
+                if (string.Compare(value, comment) != 0)
                 {
                     comment = value;
                     ProductionTargetCollection.Modified = true;

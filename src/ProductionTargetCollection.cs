@@ -105,8 +105,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             catch (Exception e)
             {
                 returnString = null;
-                // On an exception RewrapComments is skipped, so default comments stay blank in the
-                // items.
+                // The comments are restored before the exception goes on.
+                RewrapComments();
                 throw e;
             }
 

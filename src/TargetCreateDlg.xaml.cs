@@ -67,7 +67,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         TargetControl control = App.PimsADA.ProductTargetControl;
         // Only the first selected list item is used. Anything that is not a ProductionTarget
         // leaves selectedTarget null and the dialog in new-target mode.
-        selectedTarget = control.TargetListView.SelectedItems[0] as ProductionTarget;
+        selectedTarget = control.TargetListView.SelectedItem as ProductionTarget;
 
         // Set before filling from the selected target, so an existing target's comment replaces
         // the placeholder.
@@ -198,7 +198,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
       if (this.PeriodTag.IsEnabled == false)
       {
         this.PeriodText.IsEnabled = false;
-        PeriodTag.ItemsSource = new string[] { target.PeriodTag };
+        // A new single-period target gets the "." period, as CreateTarget sets it.
+        PeriodTag.ItemsSource = new string[] { target != null ? target.PeriodTag : "." };
         PeriodTag.SelectedIndex = 0;
         return;
       }
@@ -292,6 +293,10 @@ namespace Belnelia.SupplyChain.PIMS.Ada
           }
           // populate the new period & case
           FillUIFieldsFromSelectedTarget();
+          // Suppresses MatchPopulateTagCasePeriodId while the period is set from code, as below for
+          // the case. Without it, the period handler would search with the old case, clear the
+          // fields and drop the match.
+          periodIdChangeHandled = true;
           // In a single-period model the period box lists every distinct period tag in the target
           // collection, so the matched target's period can be selected.
           if (!(PimsSolution.Current.IsMultiPeriodModel))
@@ -299,6 +304,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             this.PeriodTag.ItemsSource = GetTargetPeriodList();
           }
           PeriodTag.SelectedValue = selectedTarget.PeriodTag;
+          periodIdChangeHandled = false;
           // Suppresses MatchPopulateTagCaseId while the case is set from code. Without it, the
           // highest-case match chosen here would be replaced by the first match for that case, or
           // the fields would be cleared.

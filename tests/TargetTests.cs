@@ -130,12 +130,15 @@ namespace PimsADA.Tests
             given.Comment = "from scheduler";
 
             ProductionTargetCollection targets = new ProductionTargetCollection();
-            targets.Load(new IAtTarget[] { given });
+            targets.Load(new IAtTarget[] { given, Target("ANS", "3", "P1") });
 
-            ProductionTarget loaded = targets.Single();
+            Assert.Equal(2, targets.Count);
+            ProductionTarget loaded = targets[0];
             Assert.NotSame(given, loaded);
             Assert.Equal(new object[] { "CRD", "3", 7.0, 0.5, Jan, "from scheduler" },
                 new object[] { loaded.Tag, loaded.CaseId, loaded.Value, loaded.Margin, loaded.StartDate, loaded.Comment });
+            // A target with no comment copies as one with no comment.
+            Assert.Null(targets[1].Comment);
         }
 
         [Fact]
