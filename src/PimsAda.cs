@@ -791,7 +791,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     new OleDbDataObjectFactory();
                 App.DbDataObjectFactory = dbDataObjectFactory;
                 dataModelInfo.dataObjectFactory = dbDataObjectFactory;
-                IDbConnection dbConnection = ((AbsractDataObjectFactory)App.DbDataObjectFactory).CreateDbConnection(connectionString);
+                IDbConnection dbConnection = App.DbDataObjectFactory.CreateDbConnection(connectionString);
                 App.DbConnection = dbConnection;
                 dataModelInfo.dbConnection = dbConnection;
             }

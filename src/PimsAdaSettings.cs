@@ -36,7 +36,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
         public static PimsAdaSettings Deserialize(string xml) 
         {
-            return (PimsAdaSettings) XmlSerializer<PimsAdaSettings>.Deserialize(xml);
+            return XmlSerializer<PimsAdaSettings>.Deserialize(xml);
         }
 
         public class SettingHeader

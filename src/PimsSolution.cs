@@ -456,10 +456,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             if (!int.TryParse(caseId, out caseNumber))
                 return null;
 
-            DataModelInfo dataModelInfo = new DataModelInfo();
-            
             // Cloned so the case filter does not change the shared model info.
-            dataModelInfo = PimsSolution.ModelInfo.Clone() as DataModelInfo;
+            DataModelInfo dataModelInfo = PimsSolution.ModelInfo.Clone() as DataModelInfo;
             dataModelInfo.caseFilter = "CaseID=" + caseNumber;
             
             PimsDataSource ds = null;

@@ -284,11 +284,11 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         }
 
         /// <summary>
-        /// The cast throws if the XML does not describe a PersistKPI.
+        /// Throws if the XML does not describe a PersistKPI.
         /// </summary>
         public static PersistKPI Deserialize(string xml)
         {
-            return (PersistKPI)XmlSerializer<PersistKPI>.Deserialize(xml);
+            return XmlSerializer<PersistKPI>.Deserialize(xml);
         }
         #endregion
 
