@@ -22,8 +22,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
             foreach (CaseComment comment in Items)
             {
-                string pos = priority.ToString();
-                comment.Priority = pos;
+                comment.Priority = priority.ToString();
                 priority++;
             }
         }

@@ -164,32 +164,10 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                 List<ProductionTarget> removeTargets = new List<ProductionTarget>();
                 foreach (var kpi in ProductionTargets)
                 {
-                    // Copy of the target's values taken before Refresh changes them in place.
-                    var origfkpi = new ProductionTarget
-                    {
-                        Value = kpi.Value,
-                        Min = kpi.Min,
-                        Max = kpi.Max,
-                        Margin = kpi.Margin,
-                        OrgType = kpi.OrgType,
-                        PeriodId = kpi.PeriodId,
-                        PeriodTag = kpi.PeriodTag,
-                        Tag = kpi.Tag,
-                        NodeId = kpi.NodeId,
-                        Nodename = kpi.Nodename,
-                        CaseId = kpi.CaseId
-                    };
-
                     if (TargetUpdater.Refresh(kpi, ConnectionString, maxSolutionId) <= 0)
                     {
                         removeTargets.Add(kpi);
                     }
-
-                    String.Format("  Value: {0}; Min: {1}; Max: {2}; Margin: {3}; PeriodTag: {4} from {5} where period={6} and caseid={7} and tag={8} ",
-                        origfkpi.Value, origfkpi.Min, origfkpi.Max, origfkpi.Margin, origfkpi.PeriodTag, origfkpi.OrgType, origfkpi.PeriodId, origfkpi.CaseId, origfkpi.Tag);
-
-                    String.Format("  Value: {0}; Min: {1}; Max: {2}; Margin: {3}; PeriodTag: {4} from {5} where period={6} and caseid={7} and tag={8} ",
-                        kpi.Value, kpi.Min, kpi.Max, kpi.Margin, kpi.PeriodTag, kpi.OrgType, kpi.PeriodId, kpi.CaseId, kpi.Tag);
                 }
                 // Removal waits until after the loop because removing during the foreach would
                 // break the enumeration.

@@ -260,9 +260,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string msg = e.Message;
             }
         }
 

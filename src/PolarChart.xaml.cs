@@ -92,7 +92,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                 // The header text is stored as the list control's Name.
                 this.PolarChartForm.ListViewControl.Name = header;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 
             }
@@ -103,7 +103,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 this.PolarChartForm.ListViewControl.SetPrintInfo(selSolution, selNode, selPeriods, selCases);
             }
-            catch (Exception e)
+            catch (Exception)
             { 
             
             }

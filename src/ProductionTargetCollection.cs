@@ -104,7 +104,6 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             }
             catch (Exception e)
             {
-                returnString = null;
                 // The comments are restored before the exception goes on.
                 RewrapComments();
                 throw e;
@@ -239,7 +238,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     {
                         target.StartDate = targetCase.StartDate;
                         target.EndDate = targetCase.EndDate;
-                        target.PeriodId = (targetCase.PeriodIdBPD);
+                        target.PeriodId = targetCase.PeriodIdBPD;
                         // Checked only for cases that have matching targets; targets changed
                         // earlier keep their new values after the false return.
                         if (targetCase.StartDate > targetCase.EndDate)

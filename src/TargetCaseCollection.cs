@@ -86,9 +86,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
             foreach (DateRange dateRange in dates)
             {
-                string periodBPD;
-                int post = periodNr++;
-                periodBPD = post.ToString();
+                string periodBPD = (periodNr++).ToString();
 
                 foreach (TargetCase targetCase in this.Items)
                 {

@@ -295,9 +295,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                         header = columnBinding.Path.Path;
                     }
                 }
-                catch(Exception ex)
+                catch (Exception)
                 {
-                    string r = ex.Message;
                 }
 
                 if (header == string.Empty)
@@ -400,9 +399,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                         header = columnBinding.Path.Path;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    string r = ex.Message;
                 }
 
                 if (header == string.Empty)

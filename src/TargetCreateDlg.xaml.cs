@@ -316,10 +316,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         else
           selectedTarget = null;
       }
-      catch (Exception ex)
+      catch (Exception)
       {
         selectedTarget = null;
-        string m_strError = ex.Message;
       }
       return found;
     }
@@ -349,10 +348,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
     // Clear Description, Comment, Value & Margin
     private void ClearDetails()
     {
-      TextBox txtDescription = this.Description;
-      TextBox txtComment = this.Comment;
       Value.Text = Marginal.Text = "";
-      txtComment.Text = txtDescription.Text = "";
+      Comment.Text = Description.Text = "";
     }
 
     // MatchPopulate when CaseId changes
@@ -388,10 +385,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             selectedTarget = null;
           }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
           selectedTarget = null;
-          string m_strError = ex.Message;
         }
       }
       return found;
@@ -428,10 +424,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             selectedTarget = null;
           }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
           selectedTarget = null;
-          string m_strError = ex.Message;
         }
       }
       return found;
