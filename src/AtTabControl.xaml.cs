@@ -49,19 +49,19 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
         private static void LeftArrowClicked(object sender, RoutedEventArgs e)
         {
-            ToggleButton mToggleButton = sender as ToggleButton;
+            ToggleButton toggleButton = sender as ToggleButton;
 
             // We are clicking now on "Right Arrow To Hide" mode" -> Set the mode to visible it.
-            mToggleButton.IsChecked = !App.TopWindow.HideMenuTab();
+            toggleButton.IsChecked = !App.TopWindow.HideMenuTab();
         }
 
 
         private static void RightArrowClicked(object sender, RoutedEventArgs e)
         {
-            ToggleButton mToggleButton = sender as ToggleButton;
+            ToggleButton toggleButton = sender as ToggleButton;
 
             // We are clicking now on "Right Arrow To Show" mode" -> Set the mode to hide it.
-            mToggleButton.IsChecked = App.TopWindow.ShowTargetPane();
+            toggleButton.IsChecked = App.TopWindow.ShowTargetPane();
         }
 
         private Grid TopWindow(object sender)

@@ -382,8 +382,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         {
             List<string> periods = new List<string>();
             HashSet<int> found = new HashSet<int>();
-            string cummulativeTag = ".";
-            PimsPeriod cummutivePeriod = null;
+            string cumulativeTag = ".";
+            PimsPeriod cumulativePeriod = null;
             
             if (this.IsMultiPeriodModel)
             {
@@ -393,9 +393,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     {
                         // The "." period is not added to found, so a later one overwrites it and
                         // only the last is listed.
-                        if (period.Tag == cummulativeTag)
+                        if (period.Tag == cumulativeTag)
                         {
-                            cummutivePeriod = period;
+                            cumulativePeriod = period;
                         }
                         else
                         {
@@ -406,9 +406,9 @@ namespace Belnelia.SupplyChain.PIMS.Ada
                     }
                 }
 
-                if (cummutivePeriod != null)
+                if (cumulativePeriod != null)
                 {
-                    string per = cummutivePeriod.Tag + "-" + cummutivePeriod.Description;
+                    string per = cumulativePeriod.Tag + "-" + cumulativePeriod.Description;
                     periods.Add(per);
                 }
             }

@@ -226,8 +226,8 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             // A click whose source has no item container, such as empty space, clears the
             // selection. This assumes the original source is a FrameworkElement, and fe is not
             // checked for null.
-            var tag = TargetListView.ItemContainerGenerator.ContainerFromItem(fe.DataContext);
-            if (!(tag is ListViewItem))
+            var container = TargetListView.ItemContainerGenerator.ContainerFromItem(fe.DataContext);
+            if (!(container is ListViewItem))
             {
                 this.TargetListView.UnselectAll();
             }
