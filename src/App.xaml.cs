@@ -47,7 +47,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada {
         {
             if (cultureInfo == null)
             {
-                cultureInfo = new System.Globalization.CultureInfo("en-US");
+                cultureInfo = new System.Globalization.CultureInfo(CONSTANT.DEFAULT_CULTURE);
             }
             return RcManager.GetString(resourceName, cultureInfo);
         }

@@ -135,7 +135,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         /// </summary>
         internal void LoadSettings()
         {
-            string settingFile = ModelDir + System.IO.Path.DirectorySeparatorChar + "PimsADASettings.xml";
+            string settingFile = ModelDir + System.IO.Path.DirectorySeparatorChar + CONSTANT.SETTINGS_FILENAME;
             try
             {
                 StreamReader sr = new StreamReader(settingFile);
@@ -210,7 +210,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         /// </summary>
         internal void SaveSettings()
         {
-            string settingFile = ModelDir + System.IO.Path.DirectorySeparatorChar + "PimsADASettings.xml";
+            string settingFile = ModelDir + System.IO.Path.DirectorySeparatorChar + CONSTANT.SETTINGS_FILENAME;
             try
             {
                 // The file is opened before the layout is saved, so a failure after this point can
@@ -242,12 +242,12 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             if (string.IsNullOrEmpty(ModelDir))
             {
                 string homeDir;
-                if (!GetRegistryValue(@"SOFTWARE\BelneLia\PimsWin\Options", "HomeDirectory", out homeDir))
+                if (!GetRegistryValue(CONSTANT.OPTION_KEY, CONSTANT.HOMEDIR_VALUE, out homeDir))
                 {
                     homeDir = Environment.CurrentDirectory;
                 }
                 string model;
-                if (!GetRegistryValue(@"SOFTWARE\BelneLia\PimsWin\Options", "Model", out model))
+                if (!GetRegistryValue(CONSTANT.OPTION_KEY, CONSTANT.MODEL_VALUE, out model))
                 {
                     model = "";
                 }
@@ -319,7 +319,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             string svcServerAndPortDefault = "scheduler-host.example:9995";
             try
             {
-                if (!GetRegistryValue(@"SOFTWARE\BelneLia\PimsWin\Options", "SvcServerAndPortDefault", out svcServerAndPortDefault))
+                if (!GetRegistryValue(CONSTANT.ENDPOINT_KEY, CONSTANT.ENDPOINT_VALUE, out svcServerAndPortDefault))
                 {
                     System.Windows.MessageBox.Show(PimsADA.Properties.Resources.PleaseSetupIntegrationConfigurationFirst, PimsADA.Properties.Resources.SendTargets,
                         MessageBoxButton.OK, MessageBoxImage.Information);
@@ -540,7 +540,7 @@ namespace Belnelia.SupplyChain.PIMS.Ada
 
             // The "AllCases" marker expands into one copy per selected case, and the marker itself
             // is never stored.
-            if (kpi.CaseId == "AllCases")
+            if (kpi.CaseId == CONSTANT.ALL_CASES)
             {
                 AddSelectedKpiAllCases(kpi);
                 return;
@@ -915,13 +915,13 @@ namespace Belnelia.SupplyChain.PIMS.Ada
         internal ProductionTarget CreateKpi(DataRowView drv, PimsDataType dataType, string caseId)
         {
             ProductionTarget kpi = new ProductionTarget();
-            kpi.Tag = drv["Tag"].ToString();
-            kpi.Description = drv["Description"].ToString();
+            kpi.Tag = drv[CONSTANT.COLUMNNAME_TAG].ToString();
+            kpi.Description = drv[CONSTANT.COLUMNNAME_DESCRIPTION].ToString();
             kpi.Type = "Activity";
             // Activity and MarginalValue are parsed from text with the current culture, so a
             // non-numeric cell throws.
-            kpi.Value = Double.Parse(drv["Activity"].ToString());
-            kpi.Margin = Double.Parse(drv["MarginalValue"].ToString());
+            kpi.Value = Double.Parse(drv[CONSTANT.COLUMNNAME_ACTIVITY].ToString());
+            kpi.Margin = Double.Parse(drv[CONSTANT.COLUMNNAME_MARGINALVALUE].ToString());
             kpi.OrgType = dataType;
             kpi.CaseId = caseId;
 

@@ -318,32 +318,32 @@ namespace Belnelia.SupplyChain.PIMS.Ada
             {
                 foreach (System.Data.DataRow row in settingDs.GetDataTable().Rows)
                 {
-                    string keyword = row["KEYWORD"].ToString();
-                    string strValue = row["TEXTVALUE"].ToString();
-                    if (keyword.Equals("VOL"))
+                    string keyword = row[CONSTANT.COLUMNNAME_KEYWORD].ToString();
+                    string strValue = row[CONSTANT.COLUMNNAME_TEXTVALUE].ToString();
+                    if (keyword.Equals(CONSTANT.VOL))
                     {
                         // Volume quantity UOM
                         VolumeQuantityUoM = strValue;
                     }
-                    else if (keyword.Equals("WGT"))
+                    else if (keyword.Equals(CONSTANT.WGT))
                     {
                         // Mass quantity UOM
                         MassQuantityUoM = strValue;
                     }
-                    else if (keyword.Equals("TIME"))
+                    else if (keyword.Equals(CONSTANT.TIME))
                     {
                         // Time UOM
                         TimeUoM = strValue;
                     }
-                    else if (keyword.Equals("MONEY"))
+                    else if (keyword.Equals(CONSTANT.MONEY))
                     {
                         // Money UOM
                         MoneyUoM = strValue;
                     }
-                    else if (keyword.Equals("VOLBASIS"))
+                    else if (keyword.Equals(CONSTANT.VOLBASIS))
                     {
                         // Report with volume or mass basis
-                        MassOrVolumeBasis = Convert.ToInt32(row["INTEGERVALUE"].ToString()) == 1 ? "Volume" : "Mass";
+                        MassOrVolumeBasis = Convert.ToInt32(row[CONSTANT.COLUMNNAME_INTEGERVALUE].ToString()) == 1 ? CONSTANT.VOLUME : CONSTANT.MASS;
                     }
                 }
             }
